@@ -8,18 +8,15 @@ namespace Welvitor.OfficeAddin.Net.Connect {
 
     using NetOffice.OfficeApi;
     using NetOffice.PowerPointApi;
+    using Application = NetOffice.PowerPointApi.Application;
     using Extensibility;
 
-    using Welvitor.Logger;
     using Welvitor.OfficeAddin.Net.ClassicUI;
     using Welvitor.OfficeAddin.Net.Common.Enums;
-    using Welvitor.OfficeAddin.Net.Common.Interfaces;
     using Welvitor.OfficeAddin.Net.Common.PDFSettings;
     using Welvitor.OfficeAddin.Net.Common.Utils;
     using Welvitor.OfficeAddin.Net.UI.Properties;
     using Welvitor.OfficeAddin.Net.Utils;
-    using Welvitor.OfficeAddin.Net.Wrappers;
-    using Welvitor.PdfCommon.Net.Interfaces;
 
 
     /// <summary>
@@ -27,7 +24,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
     /// </summary>
     [ComVisible(true)]
     [Guid("25C97994-33D9-4D3C-8503-C6EB9891BF94")]
-    [ProgId("WelvitorPDFProfessional.MSPowerPointAddin12")]
+    [ProgId("WelvitorPDFProfessional.MSPowerPointAddin13")]
     public class ConnectPowerPoint : ConnectBase, IDTExtensibility2, IRibbonExtensibility {
         #region - Fields -
 
@@ -97,14 +94,14 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// Fires when the add-in is connected
         /// </summary>
         void IDTExtensibility2.OnConnection(Object Application, ext_ConnectMode ConnectMode, Object AddInInst, ref Array custom) {
-            Logger.LogStack(Logger.Level.INF, Application, ConnectMode, AddInInst, custom);
+            Logger.LogStack(Logger.Level.Debug, Application, ConnectMode, AddInInst, custom);
             try {
                 this.PowerPointApplication = new Application(null, Application);
-                Logger.Log(Logger.Level.INF, "PowerPoint NetOffice object: {0}", this.PowerPointApplication);
+                Logger.Log(Logger.Level.Debug, "PowerPoint NetOffice object: {0}", this.PowerPointApplication);
                 int versionNumber;
                 Int32.TryParse(this.PowerPointApplication.Version.Split('.')[0], out versionNumber);
                 ApplicationVersion = (OfficeVersion)versionNumber;
-                Logger.Log(Logger.Level.INF, "PowerPoint NetOffice parsed version: {0}", ApplicationVersion);
+                Logger.Log(Logger.Level.Debug, "PowerPoint NetOffice parsed version: {0}", ApplicationVersion);
 
                 CultureHelper.InitializeCulture();
                 strings.Culture = CultureHelper.currentCulture;
@@ -114,12 +111,12 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 this.AddinManager = new global::Welvitor.OfficeAddin.Net.AddinManager.AddinManagerPowerPoint(this);
                 InitOfficeSettings();
                 InitExternalAddinObject(AddInInst, (IDTExtensibility2)this);
-                Logger.Log(Logger.Level.INF, "PowerPoint's OnConnection has completed successfully.");
+                Logger.Log(Logger.Level.Debug, "PowerPoint's OnConnection has completed successfully.");
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 MessageBox.Show(friendlyMessage, strings.AddinFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
 
@@ -128,7 +125,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// Fires when the add-in is disconnected
         /// </summary>
         void IDTExtensibility2.OnDisconnection(ext_DisconnectMode RemoveMode, ref Array custom) {
-            Logger.LogStack(Logger.Level.INF, RemoveMode, custom);
+            Logger.LogStack(Logger.Level.Debug, RemoveMode, custom);
         }
 
 
@@ -148,7 +145,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 string message = ex.InnerException == null || string.IsNullOrEmpty(ex.InnerException.Message) ? ex.Message : ex.InnerException.Message;
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, message);
                 MessageBox.Show(friendlyMessage, strings.AddinFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
 
@@ -179,7 +176,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// <param name="RibbonID">Ribbon identifier</param>
         /// <returns>Ribbon xml.</returns>
         public string GetCustomUI(string RibbonID) {
-            Logger.LogStack(Logger.Level.INF, RibbonID);
+            Logger.LogStack(Logger.Level.Debug, RibbonID);
             try {
                 var xmlResource = Utilities.ReadString(@".UIResources.Ribbon." + ConnectPowerPoint.RibbonUIXml);
                 return (int)this.ApplicationVersion >= (int)OfficeVersion.Office2010 ? xmlResource : DowngradeRibbonXmlTo2007(xmlResource);
@@ -187,7 +184,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 MessageBox.Show(friendlyMessage, strings.AddinFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
                 return string.Empty;
             }
         }
@@ -201,6 +198,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// <param name="type">Type of this class</param>
         [ComRegisterFunction]
         public static void RegisterFunction(Type type) {
+            RegisterAddin(AddinOfficeRegistryKey + ProdId);
         }
 
 
@@ -210,6 +208,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// <param name="type">Type of this class</param>
         [ComUnregisterFunction]
         public static void UnregisterFunction(Type type) {
+            UnregisterAddin(AddinOfficeRegistryKey + ProdId);
         }
         #endregion
 
@@ -233,16 +232,16 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// </summary>
         /// <param name="control">The control.</param>
         public override void OnAction(IRibbonControl control) {
-            Logger.LogStack(Logger.Level.INF, control);
+            Logger.LogStack(Logger.Level.Debug, control);
             try {
                 switch (control.Id) {
                     case ButtonCreatePdfId:
-                        this.AddinManager.SettingsCreatePDF.PDFDataSource = PDFDataSource.Document;
+                        this.AddinManager.SettingsCreatePDF.PDFDataSource = PDFDataSource.OpenDocument;
                         this.AddinManager.CreatePDF();
                         break;
                     case ButtonCreatePDFFromTextSelectedId:
                     case ContextMenuTextCreatePDFFromSelectedTextId:
-                        this.AddinManager.SettingsCreatePDF.PDFDataSource = PDFDataSource.Text;
+                        this.AddinManager.SettingsCreatePDF.PDFDataSource = PDFDataSource.SelectedText;
                         this.RibbonUi.InvalidateControl(ButtonCreatePdfId);
                         this.AddinManager.CreatePDF();
                         break;
@@ -257,7 +256,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 MessageBox.Show(friendlyMessage, strings.AddinFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
 
@@ -289,7 +288,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
 
@@ -313,7 +312,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
             return false;
         }
@@ -338,7 +337,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
         #endregion
@@ -357,10 +356,10 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 switch (control.Id) {
                     case ButtonCreatePdfId:
                         switch (this.AddinManager.SettingsCreatePDF.PDFDataSource) {
-                            case PDFDataSource.Folder:
+                            case PDFDataSource.FolderName:
                                 imageName = "create_pdf_from_folder.png";
                                 break;
-                            case PDFDataSource.Text:
+                            case PDFDataSource.SelectedText:
                                 imageName = "create_pdf_from_selected_text.png";
                                 break;
                             case PDFDataSource.Attachments:
@@ -372,7 +371,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 return ImageUtilities.ReadBitmap(@".UIResources.Ribbon." + imageName);
             }
             catch (Exception ex) {
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
             return null;
         }
@@ -389,7 +388,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 switch (control.Id) {
                     case ButtonCreatePdfId:
                         switch (this.AddinManager.SettingsCreatePDF.PDFDataSource) {
-                            case PDFDataSource.Text:
+                            case PDFDataSource.SelectedText:
                                 return strSupertip + mapStrings[ConnectPowerPoint.ButtonCreatePDFFromTextSelectedId];
                         }
                         return strSupertip;
@@ -399,7 +398,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
                 return string.Empty;
             }
         }
@@ -421,7 +420,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 }
             }
             catch (Exception ex) {
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
             return itemsCount;
         }
@@ -457,7 +456,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 }
             }
             catch (Exception ex) {
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
             return label;
         }
@@ -480,7 +479,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 }
             }
             catch (Exception ex) {
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
             return itemId;
         }
@@ -502,7 +501,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
                 return string.Empty;
             }
         }
@@ -561,7 +560,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             mapStrings[PowerPointSettingsLayoutComboBoxId] = strings.PowerPoint_Settings_Layout_ComboBox;
             mapStrings[PowerPointSettingsLayoutComboBoxDescriptionId] = strings.PowerPoint_Settings_Layout_ComboBox_Description;
 
-            Logger.Log(Logger.Level.INF, "FillStringMap completed");
+            Logger.Log(Logger.Level.Debug, "FillStringMap completed");
         }
 
 
@@ -588,7 +587,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 MessageBox.Show(friendlyMessage, strings.AddinFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Logger.Log(Logger.Level.EXC, "Exception: {0}", ex.ToString());
+                Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
         #endregion
@@ -596,7 +595,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
 
         #region - Private Methods -
         private string DowngradeRibbonXmlTo2007(string ribbonXml) {
-            Logger.LogStack(Logger.Level.INF, ribbonXml);
+            Logger.LogStack(Logger.Level.Debug, ribbonXml);
             ribbonXml = ribbonXml.Replace(ConnectPowerPoint.Office2010AndAboveSchema, ConnectPowerPoint.Office2007AndBelowSchema);
             return ribbonXml.Contains("<contextMenus>") ? ribbonXml.Split(new string[] { "<contextMenus>" }, StringSplitOptions.RemoveEmptyEntries)[0] + "</customUI>" : ribbonXml;
         }

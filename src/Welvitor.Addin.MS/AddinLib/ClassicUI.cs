@@ -100,5 +100,60 @@ namespace Welvitor.OfficeAddin.Net.ClassicUI
         {
             connectBase.AddinManager.ShowAdvancedSettingsDialog();
         }
+
+        protected void CreateWelvitorCommandBar(CommandBars commandBars)
+        {
+            Logger.LogStack(Logger.Level.Debug, commandBars);
+            CommandBar newCmdBar = null;
+            try
+            {
+                newCmdBar = commandBars.Add(UI.Properties.strings.WelvitorToolBar,
+                                               MsoBarPosition.msoBarTop, Type.Missing, true);
+                newCmdBar.Visible = true;
+
+                CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreatePDF, ".UIResources.ContextMenu.create_pdf.png", ".UIResources.ContextMenu.create_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromActiveDocument));
+                CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreateSecurePDF, ".UIResources.ContextMenu.create_secure_pdf.png", ".UIResources.ContextMenu.create_secure_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreateSecurePDFFromActiveDocument));
+                CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreatePDFAndEmail, ".UIResources.ContextMenu.context_create_pdf_from_email.png", ".UIResources.ContextMenu.context_create_pdf_from_email_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromAttachments));
+
+                CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Menu_Settings, ".UIResources.ContextMenu.settings.png", ".UIResources.ContextMenu.settings_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickSettingsButton));
+            }
+            catch (Exception e)
+            {
+                Logger.Log(Logger.Level.Error, "Exception: {0}", e.ToString());
+                if (null != newCmdBar)
+                    newCmdBar.Delete();
+            }
+        }
+
+        protected void CreateWelvitorMenu(CommandBar oldCmdBar)
+        {
+            Logger.LogStack(Logger.Level.Debug, oldCmdBar);
+
+            CommandBarPopup newMenu = null;
+            try
+            {
+                newMenu = (CommandBarPopup)oldCmdBar.Controls.Add(MsoControlType.msoControlPopup, Type.Missing, Type.Missing, Type.Missing, true);
+                newMenu.Caption = UI.Properties.strings.Menu_Welvitor;
+                newMenu.Tag = UI.Properties.strings.Menu_Welvitor;
+
+                CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreatePDF, ".UIResources.ContextMenu.create_pdf.png", ".UIResources.ContextMenu.create_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromActiveDocument));
+                CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreateSecurePDF, ".UIResources.ContextMenu.create_secure_pdf.png", ".UIResources.ContextMenu.create_secure_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreateSecurePDFFromActiveDocument));
+                CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreatePDFAndEmail, ".UIResources.ContextMenu.context_create_pdf_from_email.png", ".UIResources.ContextMenu.context_create_pdf_from_email_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromAttachments));
+
+                CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Menu_Settings, ".UIResources.ContextMenu.settings.png", ".UIResources.ContextMenu.settings_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickSettingsButton));
+            }
+            catch (Exception e)
+            {
+                Logger.Log(Logger.Level.Error, "Exception: {0}", e.ToString());
+                if (null != newMenu)
+                    newMenu.Delete();
+            }
+        }
+
+        protected void OnClickCreatePDFFromAttachments(CommandBarButton button, ref bool CancelDefault)
+        {
+            connectBase.AddinManager.SettingsCreatePDF.PDFDataSource = PDFDataSource.OpenDocument;
+            connectBase.AddinManager.CreatePDFAndAttach();
+        }
     }
 }

@@ -7,7 +7,6 @@ using Welvitor.OfficeAddin.Net.ClassicUI;
 using Welvitor.OfficeAddin.Net.Common.Enums;
 using Welvitor.OfficeAddin.Net.Common.Utils;
 using Welvitor.OfficeAddin.Net.Utils;
-using Welvitor.OfficeAddin.Net.Wrappers;
 using NetOffice.OfficeApi;
 using NetOffice.OfficeApi.Enums;
 using NetOffice.WordApi;
@@ -165,11 +164,13 @@ namespace Welvitor.OfficeAddin.Net.Connect
         [System.Runtime.InteropServices.ComRegisterFunction]
         public static void RegisterFunction(Type type)
         {
+            RegisterAddin(AddinOfficeRegistryKey + ProdId);
         }
 
         [System.Runtime.InteropServices.ComUnregisterFunction]
         public static void UnregisterFunction(Type type)
         {
+            UnregisterAddin(AddinOfficeRegistryKey + ProdId);
         }
 
         #region Actions
@@ -282,13 +283,13 @@ namespace Welvitor.OfficeAddin.Net.Connect
                     case ButtonCreatePdfId:
                         switch (AddinManager.SettingsCreatePDF.PDFDataSource)
                         {
-                            case PDFDataSource.Folder:
+                            case PDFDataSource.FolderName:
                                 image = "create_pdf_from_folder.png";
                                 break;
                             case PDFDataSource.SelectedText:
                                 image = "create_pdf_from_selected_text.png";
                                 break;
-                            case PDFDataSource.Attach:
+                            case PDFDataSource.Attachments:
                                 image = "create_pdf_from_attachments.png";
                                 break;
                         }

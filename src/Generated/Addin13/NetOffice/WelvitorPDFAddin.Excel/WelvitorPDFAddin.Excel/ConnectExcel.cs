@@ -9,14 +9,10 @@ namespace Welvitor.OfficeAddin.Net.Connect
     using System.Runtime.InteropServices;
     using Microsoft.Win32;
     using NetOffice;
-    using NetOffice.Attributes;
-    using NetOffice.Tools;
     using NetOffice.ExcelApi.Enums;
-    using Welvitor.Logger;
     using Welvitor.OfficeAddin.Net.Common.Utils;
     using NetOffice.ExcelApi;
     using Welvitor.OfficeAddin.Net.Utils;
-    using Welvitor.OfficeAddin.Net.Wrappers;
     using Welvitor.OfficeAddin.Net.ClassicUI;
     using Welvitor.OfficeAddin.Net.Common.Enums;
     using Welvitor.OfficeAddin.Net.AddinManager;
@@ -185,11 +181,13 @@ namespace Welvitor.OfficeAddin.Net.Connect
         [ComRegisterFunction]
         public static void RegisterFunction(Type type)
         {
+            RegisterAddin(AddinOfficeRegistryKey + ProdId);
         }
 
         [ComUnregisterFunction]
         public static void UnregisterFunction(Type type)
         {
+            UnregisterAddin(AddinOfficeRegistryKey + ProdId);
         }
         #endregion
 

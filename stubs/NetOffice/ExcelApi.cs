@@ -1,0 +1,84 @@
+// Replacement for NetOffice's ExcelApi (see Core.cs).
+using NetOffice.OfficeApi;
+
+namespace NetOffice.ExcelApi.Enums
+{
+    public enum XlFixedFormatType { xlTypePDF = 0, xlTypeXPS = 1 }
+}
+
+namespace NetOffice.ExcelApi
+{
+    public class Application : COMObject
+    {
+        public Application(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public string Version => Com.Version;
+
+        public Workbook ActiveWorkbook => Wrap<Workbook>(Com.ActiveWorkbook);
+
+        public object ActiveSheet => Wrap<Worksheet>(Com.ActiveSheet);
+
+        public object Selection => Wrap<Range>(Com.Selection);
+
+        public CommandBars CommandBars => Wrap<CommandBars>(Com.CommandBars);
+    }
+
+    public class Workbook : COMObject
+    {
+        public Workbook(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public string Name => Com.Name;
+
+        public string Path => Com.Path;
+
+        public COMCollection<Worksheet> Worksheets => Wrap<COMCollection<Worksheet>>(Com.Worksheets);
+
+        public void ExportAsFixedFormat(object type, object filename)
+        {
+            Com.ExportAsFixedFormat(type, filename);
+        }
+    }
+
+    public class Worksheet : COMObject
+    {
+        public Worksheet(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public string Name => Com.Name;
+
+        public PageSetup PageSetup => Wrap<PageSetup>(Com.PageSetup);
+
+        public void ExportAsFixedFormat(object type, object filename)
+        {
+            Com.ExportAsFixedFormat(type, filename);
+        }
+    }
+
+    public class Range : COMObject
+    {
+        public Range(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public Worksheet Worksheet => Wrap<Worksheet>(Com.Worksheet);
+
+        public void ExportAsFixedFormat(object type, object filename)
+        {
+            Com.ExportAsFixedFormat(type, filename);
+        }
+    }
+
+    public class PageSetup : COMObject
+    {
+        public PageSetup(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public COMCollection<COMObject> Pages => Wrap<COMCollection<COMObject>>(Com.Pages);
+    }
+}
