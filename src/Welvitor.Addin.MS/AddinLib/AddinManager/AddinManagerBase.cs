@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using PdfSharp.Pdf;
@@ -53,15 +52,11 @@ namespace Welvitor.OfficeAddin.Net.AddinManager
             }
         }
 
-        /// <summary>Edits a copy of the settings; OK applies it, Cancel drops it.</summary>
+        /// <summary>The modal settings dialog.</summary>
         public void ShowAdvancedSettingsDialog()
         {
-            var copy = SettingsCreatePDF.Clone();
-            using (var dialog = new SettingsDialog(copy))
-            {
-                if (dialog.ShowDialog() == DialogResult.OK)
-                    SettingsCreatePDF = copy;
-            }
+            using (var dialog = new SettingsDialog(this))
+                dialog.ShowDialog();
         }
 
         private string CreatePDF(bool forMail)
