@@ -46,9 +46,23 @@ namespace Welvitor.Tests
             return PdfReader.Open(Path.Combine(Folder, name), PdfDocumentOpenMode.Import);
         }
 
-        protected static string Text(PdfPage page)
+        /// <summary>The content streams of all pages.</summary>
+        protected static string Text(PdfDocument pdf)
         {
-            return string.Concat(page.Contents.Elements.Select(item => Encoding.ASCII.GetString(((PdfDictionary)((PdfReference)item).Value).Stream.UnfilteredValue)));
+            return string.Concat(pdf.Pages.Cast<PdfPage>().SelectMany(page => page.Contents.Elements)
+                .Select(item => Encoding.ASCII.GetString(((PdfDictionary)((PdfReference)item).Value).Stream.UnfilteredValue)));
+        }
+
+        /// <summary>Each bookmark as title@page index.</summary>
+        protected static string Bookmarks(PdfDocument pdf)
+        {
+            var pages = pdf.Pages.Cast<PdfPage>().ToList();
+            return string.Join(",", pdf.Outlines.Select(outline => outline.Title + "@" + pages.IndexOf(outline.DestinationPage)));
+        }
+
+        protected class Control : NetOffice.OfficeApi.IRibbonControl
+        {
+            public string Id => "Unknown";
         }
 
         public void Dispose()

@@ -120,12 +120,9 @@ namespace Office
 
         public CommandBarControls Controls { get; } = new CommandBarControls();
 
+#pragma warning disable 67 // raised by a click, which Mono never reaches: the picture step fails first
         public event Action Click;
-
-        public void Execute()
-        {
-            Click?.Invoke();
-        }
+#pragma warning restore 67
 
         public void Delete()
         {
@@ -308,9 +305,10 @@ namespace PowerPoint
             var pages = new List<ExportPage>();
             for (var i = 0; i < slides.Count; i += perPage)
             {
-                var page = new ExportPage { Slots = outputType == 5 ? 2 : perPage, Frames = Convert.ToInt32(FrameSlides) != 0 };
+                var page = new ExportPage { Slots = outputType == 5 ? 2 : perPage };
                 foreach (var slide in slides.Skip(i).Take(perPage))
                     page.Blocks.Add(new[] { slide.Part.Title }.Concat(slide.Part.Lines).ToList());
+                page.Framed = Convert.ToInt32(FrameSlides) != 0 ? page.Blocks.Count : 0;
                 if (outputType == 5)
                     page.Blocks.Add(new List<string> { slides[i].Part.Notes ?? string.Empty });
                 pages.Add(page);
@@ -358,7 +356,7 @@ namespace Outlook
 
         public string Subject { get; set; }
 
-        public List<string> Attachments { get; } = new List<string>();
+        public List<object> Attachments { get; } = new List<object>();
 
         public void Display()
         {

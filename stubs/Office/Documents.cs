@@ -45,12 +45,12 @@ namespace Office
         }
     }
 
-    /// <summary>A page of the PDF: blocks of lines, each in one of the page's slots, framed or not.</summary>
+    /// <summary>A page of the PDF: blocks of lines, each in one of the page's slots; the first Framed blocks framed.</summary>
     public class ExportPage
     {
         public const int LinesPerPage = 40;
         public int Slots = 1;
-        public bool Frames;
+        public int Framed;
         public readonly List<List<string>> Blocks = new List<List<string>>();
 
         public static List<ExportPage> Paginate(List<string> lines)
@@ -79,7 +79,7 @@ namespace Office
                     for (var slot = 0; slot < source.Blocks.Count; slot++)
                     {
                         var y = page.Height.Point - margin - slot * slotHeight;
-                        if (source.Frames)
+                        if (slot < source.Framed)
                             content.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} {2} {3} re S\n", margin, y - slotHeight, page.Width.Point - 2 * margin, slotHeight);
                         foreach (var line in source.Blocks[slot])
                         {

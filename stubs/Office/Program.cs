@@ -15,7 +15,7 @@ namespace Office
 {
     public static class Program
     {
-        private const string Usage = "usage: Office excel|word|powerpoint DOCUMENT.txt|- [--version N] [click:ID | check:ID | select:ID=INDEX | classic:CAPTION]...";
+        private const string Usage = "usage: Office excel|word|powerpoint DOCUMENT.txt|- [--version N] [click:ID | check:ID | select:ID=INDEX]...";
 
         public static int Main(string[] args)
         {
@@ -87,18 +87,12 @@ namespace Office
             Show();
         }
 
-        /// <summary>click:ID, check:ID (toggles), select:ID=INDEX, or classic:CAPTION for a toolbar button.</summary>
+        /// <summary>click:ID, check:ID (toggles) or select:ID=INDEX.</summary>
         public void Do(string action)
         {
             Console.WriteLine("> " + action);
             var verb = action.Substring(0, action.IndexOf(':'));
             var id = action.Substring(verb.Length + 1).Split('=')[0];
-            if (verb == "classic")
-            {
-                ((OfficeApplication)Application).CommandBars.SelectMany(bar => bar.Controls.Concat(bar.Controls.SelectMany(c => c.Controls)))
-                    .First(c => c.Caption == id || c.TooltipText == id).Execute();
-                return;
-            }
             var element = ribbon.Descendants().First(e => (string)e.Attribute("id") == id);
             var control = new RibbonControl(id);
             var onAction = (string)element.Attribute("onAction");

@@ -17,6 +17,7 @@ namespace Welvitor.OfficeAddin.Net.Connect
         private const string CreatePdfGroupId = "Welvitor_CreatePDF_Group";
         private const string SettingsButtonId = "Settings_Button";
         private const string SettingsButtonDescriptionId = "Settings_Button_Description";
+        private const string ButtonCreatePDFFromTextSelectedDescriptionId = "Button_CreatePDFFromTextSelected_Description";
 
         protected readonly Dictionary<string, string> mapStrings = new Dictionary<string, string>();
 
@@ -117,6 +118,7 @@ namespace Welvitor.OfficeAddin.Net.Connect
             mapStrings[CreatePdfGroupId] = UI.Properties.strings.Button_CreatePDF;
             mapStrings[SettingsButtonId] = UI.Properties.strings.Menu_Settings;
             mapStrings[SettingsButtonDescriptionId] = UI.Properties.strings.Menu_Settings_Description;
+            mapStrings[ButtonCreatePDFFromTextSelectedDescriptionId] = UI.Properties.strings.Button_CreatePDFFromTextSelected_Description;
         }
 
         protected virtual void StartUpApp()
