@@ -1,7 +1,6 @@
 // Stand-in for Excel, Word, PowerPoint and Outlook (see Program.cs): just the members that NetOffice forwards to.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Office;
 
