@@ -1,6 +1,5 @@
 // Replacement for NetOffice's PowerPointApi (see Core.cs).
 using NetOffice.OfficeApi;
-using NetOffice.OfficeApi.Enums;
 using NetOffice.PowerPointApi.Enums;
 
 namespace NetOffice.PowerPointApi.Enums
@@ -47,10 +46,9 @@ namespace NetOffice.PowerPointApi
 
         public COMCollection<Slide> Slides => Wrap<COMCollection<Slide>>(Com.Slides);
 
-        public void ExportAsFixedFormat(string path, PpFixedFormatType fixedFormatType, object frameSlides = null, object outputType = null, object rangeType = null)
+        public void ExportAsFixedFormat(string path, PpFixedFormatType fixedFormatType, object frameSlides, object outputType, object rangeType)
         {
-            Com.ExportAsFixedFormat(path, fixedFormatType, FrameSlides: frameSlides ?? MsoTriState.msoFalse,
-                OutputType: outputType ?? PpPrintOutputType.ppPrintOutputSlides, RangeType: rangeType ?? PpPrintRangeType.ppPrintAll);
+            Com.ExportAsFixedFormat(path, fixedFormatType, FrameSlides: frameSlides, OutputType: outputType, RangeType: rangeType);
         }
     }
 

@@ -36,10 +36,9 @@ namespace NetOffice.WordApi
 
         public string Path => Com.Path;
 
-        public void ExportAsFixedFormat(string outputFileName, WdExportFormat exportFormat, object range = null, object createBookmarks = null)
+        public void ExportAsFixedFormat(string outputFileName, WdExportFormat exportFormat, object range, object createBookmarks)
         {
-            Com.ExportAsFixedFormat(outputFileName, exportFormat, Range: range ?? WdExportRange.wdExportAllDocument,
-                CreateBookmarks: createBookmarks ?? WdExportCreateBookmarks.wdExportCreateNoBookmarks);
+            Com.ExportAsFixedFormat(outputFileName, exportFormat, Range: range, CreateBookmarks: createBookmarks);
         }
     }
 }
