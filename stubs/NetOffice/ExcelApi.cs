@@ -1,9 +1,13 @@
 // Replacement for NetOffice's ExcelApi (see Core.cs).
+using System.Collections;
+using NetOffice.ExcelApi.Enums;
 using NetOffice.OfficeApi;
 
 namespace NetOffice.ExcelApi.Enums
 {
     public enum XlFixedFormatType { xlTypePDF = 0, xlTypeXPS = 1 }
+
+    public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0, xlSheetVeryHidden = 2 }
 }
 
 namespace NetOffice.ExcelApi
@@ -18,7 +22,7 @@ namespace NetOffice.ExcelApi
 
         public Workbook ActiveWorkbook => Wrap<Workbook>(Com.ActiveWorkbook);
 
-        public object ActiveSheet => Wrap<Worksheet>(Com.ActiveSheet);
+        public object ActiveSheet => Workbook.Sheet(this, Com.ActiveSheet);
 
         public object Selection => Wrap<Range>(Com.Selection);
 
@@ -37,6 +41,22 @@ namespace NetOffice.ExcelApi
 
         public COMCollection<Worksheet> Worksheets => Wrap<COMCollection<Worksheet>>(Com.Worksheets);
 
+        /// <summary>The worksheets and chart sheets.</summary>
+        public IEnumerable Sheets
+        {
+            get
+            {
+                foreach (object sheet in Com.Sheets)
+                    yield return Sheet(this, sheet);
+            }
+        }
+
+        /// <summary>A sheet wrapped as what it is: a Chart for a chart sheet, else a Worksheet.</summary>
+        internal static object Sheet(COMObject parentObject, object comProxy)
+        {
+            return null == comProxy ? null : comProxy.GetType().Name == "Chart" ? new Chart(parentObject, comProxy) : (object)new Worksheet(parentObject, comProxy);
+        }
+
         public void ExportAsFixedFormat(object type, object filename)
         {
             Com.ExportAsFixedFormat(type, filename);
@@ -51,7 +71,25 @@ namespace NetOffice.ExcelApi
 
         public string Name => Com.Name;
 
+        public XlSheetVisibility Visible => (XlSheetVisibility)Com.Visible;
+
         public PageSetup PageSetup => Wrap<PageSetup>(Com.PageSetup);
+
+        public void ExportAsFixedFormat(object type, object filename)
+        {
+            Com.ExportAsFixedFormat(type, filename);
+        }
+    }
+
+    public class Chart : COMObject
+    {
+        public Chart(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public string Name => Com.Name;
+
+        public XlSheetVisibility Visible => (XlSheetVisibility)Com.Visible;
 
         public void ExportAsFixedFormat(object type, object filename)
         {

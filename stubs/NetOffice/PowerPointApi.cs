@@ -1,5 +1,6 @@
 // Replacement for NetOffice's PowerPointApi (see Core.cs).
 using NetOffice.OfficeApi;
+using NetOffice.OfficeApi.Enums;
 using NetOffice.PowerPointApi.Enums;
 
 namespace NetOffice.PowerPointApi.Enums
@@ -76,7 +77,20 @@ namespace NetOffice.PowerPointApi
         {
         }
 
+        public string Name => Com.Name;
+
+        public SlideShowTransition SlideShowTransition => Wrap<SlideShowTransition>(Com.SlideShowTransition);
+
         public Shapes Shapes => Wrap<Shapes>(Com.Shapes);
+    }
+
+    public class SlideShowTransition : COMObject
+    {
+        public SlideShowTransition(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
+        {
+        }
+
+        public MsoTriState Hidden => (MsoTriState)Com.Hidden;
     }
 
     public class Shapes : COMObject
@@ -84,6 +98,8 @@ namespace NetOffice.PowerPointApi
         public Shapes(COMObject parentObject, object comProxy) : base(parentObject, comProxy)
         {
         }
+
+        public MsoTriState HasTitle => (MsoTriState)Com.HasTitle;
 
         public Shape Title => Wrap<Shape>(Com.Title);
     }

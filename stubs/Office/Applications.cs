@@ -141,7 +141,7 @@ namespace Excel
 
         public Workbook ActiveWorkbook { get; private set; }
 
-        public Worksheet ActiveSheet => ActiveWorkbook?.Worksheets.FirstOrDefault(sheet => sheet.Part.Selected.Any()) ?? ActiveWorkbook?.Worksheets[0];
+        public Worksheet ActiveSheet => ActiveWorkbook?.Sheets.FirstOrDefault(sheet => sheet.Part.Selected.Any()) ?? ActiveWorkbook?.Sheets[0];
 
         /// <summary>The selected cells of the active sheet.</summary>
         public Range Selection => null == ActiveWorkbook ? null : new Range(ActiveSheet);
@@ -156,14 +156,19 @@ namespace Excel
     {
         public Workbook(string file) : base(file)
         {
-            Worksheets = Parts.Select(part => new Worksheet(part)).ToList();
+            Sheets = Parts.Select(part => part.Is.Contains("chart") ? new Chart(part) : new Worksheet(part)).ToList();
         }
 
-        public List<Worksheet> Worksheets { get; }
+        /// <summary>The worksheets and the chart sheets, in order.</summary>
+        public List<Worksheet> Sheets { get; }
 
+        /// <summary>The worksheets, hidden ones too; no chart sheets.</summary>
+        public List<Worksheet> Worksheets => Sheets.Where(sheet => !(sheet is Chart)).ToList();
+
+        /// <summary>The visible sheets.</summary>
         public void ExportAsFixedFormat(object Type, object Filename)
         {
-            ExportPage.Write(Filename, Worksheets.SelectMany(sheet => ExportPage.Paginate(sheet.Part.Lines)).ToList(), new KeyValuePair<string, int>[0]);
+            ExportPage.Write(Filename, Sheets.Where(sheet => sheet.Visible == -1).SelectMany(sheet => sheet.Pages()).ToList(), new KeyValuePair<string, int>[0]);
         }
     }
 
@@ -178,11 +183,32 @@ namespace Excel
 
         public string Name => Part.Title;
 
-        public PageSetup PageSetup => new PageSetup(ExportPage.Paginate(Part.Lines).Count);
+        /// <summary>-1: visible, 0: hidden.</summary>
+        public int Visible => Part.Is.Contains("hidden") ? 0 : -1;
+
+        public PageSetup PageSetup => new PageSetup(Pages().Count);
+
+        public virtual List<ExportPage> Pages()
+        {
+            return ExportPage.Paginate(Part.Lines);
+        }
 
         public void ExportAsFixedFormat(object Type, object Filename)
         {
-            ExportPage.Write(Filename, ExportPage.Paginate(Part.Lines), new KeyValuePair<string, int>[0]);
+            ExportPage.Write(Filename, Pages(), new KeyValuePair<string, int>[0]);
+        }
+    }
+
+    /// <summary>A chart sheet: its lines on one page.</summary>
+    public class Chart : Worksheet
+    {
+        public Chart(Part part) : base(part)
+        {
+        }
+
+        public override List<ExportPage> Pages()
+        {
+            return ExportPage.Paginate(Part.Lines).Take(1).ToList();
         }
     }
 
@@ -290,23 +316,23 @@ namespace PowerPoint
         public Presentation(Application application, string file) : base(file)
         {
             this.application = application;
-            Slides = Parts.Select(part => new Slide(part)).ToList();
+            Slides = Parts.Select((part, index) => new Slide(part, index)).ToList();
         }
 
         public List<Slide> Slides { get; }
 
-        /// <summary>OutputType 1: slides, 2 and 4: handouts of two and six, 5: notes pages. RangeType 2: the selection.</summary>
+        /// <summary>OutputType 1: slides, 2 and 4: handouts of two and six, 5: notes pages. RangeType 2: the selection. No hidden slides.</summary>
         public void ExportAsFixedFormat(string Path, object FixedFormatType, object FrameSlides, object OutputType, object RangeType)
         {
             var outputType = Convert.ToInt32(OutputType);
             var perPage = outputType == 2 ? 2 : outputType == 4 ? 6 : 1;
-            var slides = Convert.ToInt32(RangeType) == 2 ? application.SlideRange : Slides;
+            var slides = (Convert.ToInt32(RangeType) == 2 ? application.SlideRange : Slides).Where(slide => slide.Hidden == 0).ToList();
             var pages = new List<ExportPage>();
             for (var i = 0; i < slides.Count; i += perPage)
             {
                 var page = new ExportPage { Slots = outputType == 5 ? 2 : perPage };
                 foreach (var slide in slides.Skip(i).Take(perPage))
-                    page.Blocks.Add(new[] { slide.Part.Title }.Concat(slide.Part.Lines).ToList());
+                    page.Blocks.Add((slide.HasTitle == 0 ? slide.Part.Lines : new[] { slide.Part.Title }.Concat(slide.Part.Lines)).ToList());
                 page.Framed = Convert.ToInt32(FrameSlides) != 0 ? page.Blocks.Count : 0;
                 if (outputType == 5)
                     page.Blocks.Add(new List<string> { slides[i].Part.Notes ?? string.Empty });
@@ -318,17 +344,27 @@ namespace PowerPoint
 
     public class Slide
     {
-        public Slide(Part part)
+        public Slide(Part part, int index)
         {
             Part = part;
+            Name = "Slide" + (index + 1);
         }
 
         public Part Part { get; }
 
-        /// <summary>Shapes.Title.TextFrame.TextRange.Text: the slide's title.</summary>
+        public string Name { get; }
+
+        /// <summary>SlideShowTransition.Hidden: -1 for a hidden slide, else 0.</summary>
+        public Slide SlideShowTransition => this;
+
+        public int Hidden => Part.Is.Contains("hidden") ? -1 : 0;
+
+        /// <summary>Shapes.HasTitle, and Shapes.Title.TextFrame.TextRange.Text: the slide's title.</summary>
         public Slide Shapes => this;
 
-        public Slide Title => this;
+        public int HasTitle => Part.Is.Contains("untitled") ? 0 : -1;
+
+        public Slide Title => HasTitle == 0 ? throw new System.Runtime.InteropServices.COMException("Shapes.Title: this slide has no title") : this;
 
         public Slide TextFrame => this;
 

@@ -2,7 +2,8 @@
 // ExportAsFixedFormat writes.
 //
 // The text format: "# Title" starts a part (a sheet, a heading, a slide); every other line is content,
-// selected when it starts with "> "; "notes: ..." gives a slide's notes. Words starting with "http" are links.
+// selected when it starts with "> "; "notes: ..." gives a slide's notes; "is: ..." marks the part hidden, a chart
+// sheet or a slide with no title placeholder (hidden, chart, untitled). Words starting with "http" are links.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,6 +21,7 @@ namespace Office
         public string Notes;
         public readonly List<string> Lines = new List<string>();
         public readonly List<string> Selected = new List<string>();
+        public readonly HashSet<string> Is = new HashSet<string>();
 
         public static List<Part> Read(string file)
         {
@@ -33,6 +35,8 @@ namespace Office
                     part.Title = line.Substring(2);
                 else if (line.StartsWith("notes: "))
                     part.Notes = line.Substring(7);
+                else if (line.StartsWith("is: "))
+                    part.Is.UnionWith(line.Substring(4).Split(' '));
                 else if (line.StartsWith("> "))
                 {
                     part.Lines.Add(line.Substring(2));
