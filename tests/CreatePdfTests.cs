@@ -4,7 +4,9 @@ using System.Linq;
 using System.Windows.Forms;
 using Outlook;
 using Welvitor.OfficeAddin.Net.AddinManager;
+using Welvitor.OfficeAddin.Net.Common.PDFSettings;
 using Welvitor.OfficeAddin.Net.Connect;
+using Welvitor.PdfCommon.Net.Enums.Creator.Preprocessing;
 using Xunit;
 
 namespace Welvitor.Tests
@@ -24,6 +26,22 @@ namespace Welvitor.Tests
                 Assert.Contains(present, Text(pdf));
                 Assert.DoesNotContain(absent, Text(pdf));
                 Assert.Equal(bookmarks, Bookmarks(pdf));
+            }
+        }
+
+        [Theory]
+        [InlineData(SheetsLayout.Workbook, "Chart@0,Income@1")]
+        [InlineData(SheetsLayout.ActiveSheets, "Chart@0")]
+        public void ExcelBookmarksChartSheetsAndSkipsHiddenSheets(SheetsLayout layout, string bookmarks)
+        {
+            File.WriteAllText(Path.Combine(Folder, "Sales.txt"), "# Chart\nis: chart\nSales by month\n# Hidden\nis: hidden\nSecret\n# Income\nSalary 3000\n");
+            var manager = ((ConnectExcel)Start("excel", "Sales.txt").AddIn).AddinManager;
+            ((SettingsExcel)manager.SettingsCreatePDF).PrintingView = layout;
+            manager.CreatePDF();
+            using (var pdf = Pdf("Sales.pdf"))
+            {
+                Assert.Equal(bookmarks, Bookmarks(pdf));
+                Assert.DoesNotContain("Secret", Text(pdf));
             }
         }
 
@@ -75,6 +93,19 @@ namespace Welvitor.Tests
                 Assert.Equal(bookmarks, Bookmarks(pdf));
                 Assert.Equal(layout == 3, Text(pdf).Contains("(Greet the audience.)"));
                 Assert.DoesNotContain(" re S", Text(pdf));
+            }
+        }
+
+        [Fact]
+        public void PowerPointBookmarksTheShownSlidesAndNamesThoseWithoutATitle()
+        {
+            File.WriteAllText(Path.Combine(Folder, "Deck.txt"), "# Welcome\n# Draft\nis: hidden\nNot yet\n# Photo\nis: untitled\n# Questions\n");
+            var manager = ((ConnectPowerPoint)Start("powerpoint", "Deck.txt").AddIn).AddinManager;
+            manager.CreatePDF();
+            using (var pdf = Pdf("Deck.pdf"))
+            {
+                Assert.Equal(3, pdf.PageCount);
+                Assert.Equal("Welcome@0,Slide3@1,Questions@2", Bookmarks(pdf));
             }
         }
 
@@ -137,7 +168,7 @@ namespace Welvitor.Tests
                 using (var dialog = new SettingsDialog(manager))
                 {
                     dialog.Show();
-                    var copy = (Welvitor.OfficeAddin.Net.Common.PDFSettings.SettingsExcel)dialog.Controls.OfType<PropertyGrid>().Single().SelectedObject;
+                    var copy = (SettingsExcel)dialog.Controls.OfType<PropertyGrid>().Single().SelectedObject;
                     copy.ConvertLinks = false;
                     (ok ? dialog.AcceptButton : dialog.CancelButton).PerformClick();
                     Assert.Same(ok ? copy : original, manager.SettingsCreatePDF);

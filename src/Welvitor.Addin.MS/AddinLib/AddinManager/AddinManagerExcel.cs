@@ -22,7 +22,7 @@ namespace Welvitor.OfficeAddin.Net.AddinManager
 
         protected override string DocumentPath => Workbook.Path;
 
-        /// <summary>The active sheet, the workbook or the selection, by PrintingView; a bookmark at each exported sheet's first page.</summary>
+        /// <summary>The active sheet, the workbook or the selection, by PrintingView; a bookmark at each exported sheet's first page (a chart sheet prints on one).</summary>
         protected override IList<KeyValuePair<string, int>> Export(string pdfPath)
         {
             var settings = (SettingsExcel)SettingsCreatePDF;
@@ -32,10 +32,12 @@ namespace Welvitor.OfficeAddin.Net.AddinManager
                 case SheetsLayout.Workbook:
                     Workbook.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, pdfPath);
                     var page = 0;
-                    foreach (Worksheet sheet in Workbook.Worksheets)
+                    foreach (dynamic sheet in Workbook.Sheets)
                     {
+                        if (sheet.Visible != XlSheetVisibility.xlSheetVisible)
+                            continue;
                         bookmarks.Add(new KeyValuePair<string, int>(sheet.Name, page));
-                        page += sheet.PageSetup.Pages.Count;
+                        page += sheet is Chart ? 1 : sheet.PageSetup.Pages.Count;
                     }
                     break;
                 case SheetsLayout.Selection:
@@ -44,7 +46,7 @@ namespace Welvitor.OfficeAddin.Net.AddinManager
                     bookmarks.Add(new KeyValuePair<string, int>(range.Worksheet.Name, 0));
                     break;
                 default:
-                    var activeSheet = (Worksheet)connect.ExcelApplication.ActiveSheet;
+                    var activeSheet = (dynamic)connect.ExcelApplication.ActiveSheet;
                     activeSheet.ExportAsFixedFormat(XlFixedFormatType.xlTypePDF, pdfPath);
                     bookmarks.Add(new KeyValuePair<string, int>(activeSheet.Name, 0));
                     break;

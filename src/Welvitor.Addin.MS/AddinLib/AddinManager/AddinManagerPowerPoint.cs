@@ -32,7 +32,7 @@ namespace Welvitor.OfficeAddin.Net.AddinManager
 
         protected override string DocumentPath => Presentation.Path;
 
-        /// <summary>The presentation or the selected slides; a bookmark per slide, titled with its title, at its page.</summary>
+        /// <summary>The presentation or the selected slides; a bookmark per exported (not hidden) slide, titled with its title or else its name, at its page.</summary>
         protected override IList<KeyValuePair<string, int>> Export(string pdfPath)
         {
             var settings = (SettingsPowerPoint)SettingsCreatePDF;
@@ -47,7 +47,11 @@ namespace Welvitor.OfficeAddin.Net.AddinManager
             var bookmarks = new List<KeyValuePair<string, int>>();
             IEnumerable slides = selection ? (IEnumerable)connect.PowerPointApplication.ActiveWindow.Selection.SlideRange : Presentation.Slides;
             foreach (Slide slide in slides)
-                bookmarks.Add(new KeyValuePair<string, int>(slide.Shapes.Title.TextFrame.TextRange.Text, bookmarks.Count / SlidesPerPage[(int)settings.SlidesLayout]));
+            {
+                if (slide.SlideShowTransition.Hidden == MsoTriState.msoTrue)
+                    continue;
+                bookmarks.Add(new KeyValuePair<string, int>(slide.Shapes.HasTitle == MsoTriState.msoTrue ? slide.Shapes.Title.TextFrame.TextRange.Text : slide.Name, bookmarks.Count / SlidesPerPage[(int)settings.SlidesLayout]));
+            }
             return bookmarks;
         }
     }
