@@ -342,8 +342,7 @@ namespace Welvitor.OfficeAddin.Net.Connect
                 switch (control.Id)
                 {
                     case ButtonCreatePdfId:
-                        var source = AddinManager.SettingsCreatePDF.PDFDataSource;
-                        switch (source)
+                        switch (AddinManager.SettingsCreatePDF.PDFDataSource)
                         {
                             case PDFDataSource.SelectedText:
                                 return tipText + mapStrings[ButtonCreatePDFFromTextSelectedId];
@@ -442,8 +441,7 @@ namespace Welvitor.OfficeAddin.Net.Connect
                 {
                     return ExcelSettingsIncludeComboboxId + id;
                 }
-                id = base.GetSelectedItemID(control);
-                return id;
+                return base.GetSelectedItemID(control);
             }
 
             catch (System.Exception ex)

@@ -11,6 +11,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
     using Application = NetOffice.PowerPointApi.Application;
     using Extensibility;
 
+    using Welvitor.OfficeAddin.Net.AddinManager;
     using Welvitor.OfficeAddin.Net.ClassicUI;
     using Welvitor.OfficeAddin.Net.Common.Enums;
     using Welvitor.OfficeAddin.Net.Common.PDFSettings;
@@ -108,9 +109,9 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 FillStringMap();
 
                 // Strut up needed members
-                this.AddinManager = new global::Welvitor.OfficeAddin.Net.AddinManager.AddinManagerPowerPoint(this);
+                this.AddinManager = new AddinManagerPowerPoint(this);
                 InitOfficeSettings();
-                InitExternalAddinObject(AddInInst, (IDTExtensibility2)this);
+                InitExternalAddinObject(AddInInst, this);
                 Logger.Log(Logger.Level.Debug, "PowerPoint's OnConnection has completed successfully.");
             }
             catch (Exception ex) {
@@ -136,7 +137,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             Logger.LogStack();
             try {
                 StartUpApp();
-                if ((int)this.ApplicationVersion < (int)OfficeVersion.Office2007) {
+                if (this.ApplicationVersion < OfficeVersion.Office2007) {
                     this.classicUI = new ClassicUIPowerPoint(this);
                     this.classicUI.SetupClassicGui();
                 }
@@ -179,7 +180,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
             Logger.LogStack(Logger.Level.Debug, RibbonID);
             try {
                 var xmlResource = Utilities.ReadString(@".UIResources.Ribbon." + ConnectPowerPoint.RibbonUIXml);
-                return (int)this.ApplicationVersion >= (int)OfficeVersion.Office2010 ? xmlResource : DowngradeRibbonXmlTo2007(xmlResource);
+                return this.ApplicationVersion >= OfficeVersion.Office2010 ? xmlResource : DowngradeRibbonXmlTo2007(xmlResource);
             }
             catch (Exception ex) {
                 string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
@@ -287,7 +288,6 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 this.RibbonUi.InvalidateControl(control.Id);
             }
             catch (Exception ex) {
-                string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
@@ -311,7 +311,6 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 }
             }
             catch (Exception ex) {
-                string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
             return false;
@@ -336,7 +335,6 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 }
             }
             catch (Exception ex) {
-                string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
             }
         }
@@ -397,7 +395,6 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 }
             }
             catch (Exception ex) {
-                string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
                 return string.Empty;
             }
@@ -496,11 +493,9 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 if (control.Id.EndsWith(PowerPointSettingsLayoutComboBoxId)) {
                     return PowerPointSettingsLayoutComboBoxId + selectedItemID;
                 }
-                selectedItemID = base.GetSelectedItemID(control);
-                return selectedItemID;
+                return base.GetSelectedItemID(control);
             }
             catch (Exception ex) {
-                string friendlyMessage = string.Format("{0}{1}{1}{2}", strings.Msg_Error_ErrorOccured, Environment.NewLine, ex.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());
                 return string.Empty;
             }
@@ -513,8 +508,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// <param name="control">Ribbon control</param>
         /// <returns>Is enabled</returns>
         public override bool GetEnabled(IRibbonControl control) {
-            bool enabled = true;
-            return enabled;
+            return true;
         }
 
 
@@ -524,7 +518,6 @@ namespace Welvitor.OfficeAddin.Net.Connect {
         /// <param name="control">Ribbon control</param>
         /// <returns>Is visible</returns>
         public override bool GetVisible(IRibbonControl control) {
-            string id = control.Id;
             return base.GetVisible(control);
         }
         #endregion

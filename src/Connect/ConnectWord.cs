@@ -234,7 +234,6 @@ namespace Welvitor.OfficeAddin.Net.Connect
             }
             catch (Exception e)
             {
-                var msg = string.Format("{0}{1}{1}{2}", UI.Properties.strings.Msg_Error_ErrorOccured, Environment.NewLine, e.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", e.ToString());
             }
         }
@@ -258,7 +257,6 @@ namespace Welvitor.OfficeAddin.Net.Connect
             }
             catch (Exception e)
             {
-                var msg = string.Format("{0}{1}{1}{2}", UI.Properties.strings.Msg_Error_ErrorOccured, Environment.NewLine, e.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", e.ToString());
             }
             return false;
@@ -301,7 +299,6 @@ namespace Welvitor.OfficeAddin.Net.Connect
             }
             catch (Exception e)
             {
-                var msg = string.Format("{0}{1}{1}{2}", UI.Properties.strings.Msg_Error_ErrorOccured, Environment.NewLine, e.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", e.ToString());
             }
             return null;
@@ -328,7 +325,6 @@ namespace Welvitor.OfficeAddin.Net.Connect
             }
             catch (Exception e)
             {
-                var msg = string.Format("{0}{1}{1}{2}", UI.Properties.strings.Msg_Error_ErrorOccured, Environment.NewLine, e.Message);
                 Logger.Log(Logger.Level.Error, "Exception: {0}", e.ToString());
             }
             return string.Empty;
