@@ -23,10 +23,10 @@ namespace Welvitor.OfficeAddin.Net.ClassicUI
             if (null == menuBar)
                 return;
 
-            var tb = menuBar.FindControl(Type.Missing, Type.Missing, UI.Properties.strings.Menu_Welvitor, Type.Missing, false);
-            if (null != tb)
+            var welvitorMenu = menuBar.FindControl(Type.Missing, Type.Missing, UI.Properties.strings.Menu_Welvitor, Type.Missing, false);
+            if (null != welvitorMenu)
             {
-                tb.Delete();
+                welvitorMenu.Delete();
             }
             menuBar.Dispose();
         }
@@ -59,26 +59,26 @@ namespace Welvitor.OfficeAddin.Net.ClassicUI
 
         protected virtual CommandBarButton CreateWelvitorMenuItem(CommandBarPopup parent, string menu, string resourcePath, string resourceMaskPath, CommandBarButton_ClickEventHandler clickEventHandler)
         {
-            var newSubMenu = (CommandBarButton)parent.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+            var newMenuItem = (CommandBarButton)parent.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
             try
             {
 // ReSharper disable once PossibleNullReferenceException
-                newSubMenu.Picture = (stdole.Picture)ImageUtilities.ImageToPictureDisp(ImageUtilities.ReadBitmap(resourcePath));
-                newSubMenu.Style = MsoButtonStyle.msoButtonIconAndCaption;
-                newSubMenu.Caption = menu;
-                newSubMenu.Tag = menu + Guid.NewGuid();
+                newMenuItem.Picture = (stdole.Picture)ImageUtilities.ImageToPictureDisp(ImageUtilities.ReadBitmap(resourcePath));
+                newMenuItem.Style = MsoButtonStyle.msoButtonIconAndCaption;
+                newMenuItem.Caption = menu;
+                newMenuItem.Tag = menu + Guid.NewGuid();
                 if (!string.IsNullOrEmpty(resourceMaskPath))
-                    newSubMenu.Mask = ImageUtilities.ImageToPictureDisp(ImageUtilities.ReadBitmap(resourceMaskPath)) as stdole.Picture;
+                    newMenuItem.Mask = ImageUtilities.ImageToPictureDisp(ImageUtilities.ReadBitmap(resourceMaskPath)) as stdole.Picture;
                 if (null != clickEventHandler)
-                newSubMenu.ClickEvent += clickEventHandler;
+                newMenuItem.ClickEvent += clickEventHandler;
             }
             catch (Exception)
             {
-                newSubMenu.Delete();
+                newMenuItem.Delete();
                 throw;
             }
 
-            return newSubMenu;
+            return newMenuItem;
         }
 
         protected void OnClickCreatePDFFromActiveDocument(CommandBarButton button, ref bool CancelDefault)
@@ -113,7 +113,7 @@ namespace Welvitor.OfficeAddin.Net.ClassicUI
 
                 CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreatePDF, ".UIResources.ContextMenu.create_pdf.png", ".UIResources.ContextMenu.create_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromActiveDocument));
                 CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreateSecurePDF, ".UIResources.ContextMenu.create_secure_pdf.png", ".UIResources.ContextMenu.create_secure_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreateSecurePDFFromActiveDocument));
-                CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreatePDFAndEmail, ".UIResources.ContextMenu.context_create_pdf_from_email.png", ".UIResources.ContextMenu.context_create_pdf_from_email_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromAttachments));
+                CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Button_CreatePDFAndEmail, ".UIResources.ContextMenu.context_create_pdf_from_email.png", ".UIResources.ContextMenu.context_create_pdf_from_email_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFAndEmail));
 
                 CreateWelvitorToolbarButton(newCmdBar, UI.Properties.strings.Menu_Settings, ".UIResources.ContextMenu.settings.png", ".UIResources.ContextMenu.settings_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickSettingsButton));
             }
@@ -138,7 +138,7 @@ namespace Welvitor.OfficeAddin.Net.ClassicUI
 
                 CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreatePDF, ".UIResources.ContextMenu.create_pdf.png", ".UIResources.ContextMenu.create_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromActiveDocument));
                 CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreateSecurePDF, ".UIResources.ContextMenu.create_secure_pdf.png", ".UIResources.ContextMenu.create_secure_pdf_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreateSecurePDFFromActiveDocument));
-                CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreatePDFAndEmail, ".UIResources.ContextMenu.context_create_pdf_from_email.png", ".UIResources.ContextMenu.context_create_pdf_from_email_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFFromAttachments));
+                CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Button_CreatePDFAndEmail, ".UIResources.ContextMenu.context_create_pdf_from_email.png", ".UIResources.ContextMenu.context_create_pdf_from_email_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickCreatePDFAndEmail));
 
                 CreateWelvitorMenuItem(newMenu, UI.Properties.strings.Menu_Settings, ".UIResources.ContextMenu.settings.png", ".UIResources.ContextMenu.settings_mask.bmp", new CommandBarButton_ClickEventHandler(OnClickSettingsButton));
             }
@@ -150,7 +150,7 @@ namespace Welvitor.OfficeAddin.Net.ClassicUI
             }
         }
 
-        protected void OnClickCreatePDFFromAttachments(CommandBarButton button, ref bool CancelDefault)
+        protected void OnClickCreatePDFAndEmail(CommandBarButton button, ref bool CancelDefault)
         {
             connectBase.AddinManager.SettingsCreatePDF.PDFDataSource = PDFDataSource.OpenDocument;
             connectBase.AddinManager.CreatePDFAndAttach();

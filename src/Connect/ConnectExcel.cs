@@ -130,8 +130,8 @@ namespace Welvitor.OfficeAddin.Net.Connect
 
             catch (System.Exception ex)
             {
-                string secondLevelInnerException = (ex.InnerException != null && !string.IsNullOrEmpty(ex.InnerException.Message)) ? ex.InnerException.Message : ex.Message;
-                string errorMsg = String.Format("{0}{1}{1}{2}", Welvitor.OfficeAddin.Net.UI.Properties.strings.Msg_Error_ErrorOccured, Environment.NewLine, secondLevelInnerException);
+                string message = (ex.InnerException != null && !string.IsNullOrEmpty(ex.InnerException.Message)) ? ex.InnerException.Message : ex.Message;
+                string errorMsg = String.Format("{0}{1}{1}{2}", Welvitor.OfficeAddin.Net.UI.Properties.strings.Msg_Error_ErrorOccured, Environment.NewLine, message);
                 MessageBox.Show(errorMsg, Welvitor.OfficeAddin.Net.UI.Properties.strings.AddinFriendlyName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 Logger.Log(Logger.Level.Error, "Exception: {0}", ex.ToString());

@@ -108,7 +108,7 @@ namespace Welvitor.OfficeAddin.Net.Connect {
                 strings.Culture = CultureHelper.currentCulture;
                 FillStringMap();
 
-                // Strut up needed members
+                // Set up needed members
                 this.AddinManager = new AddinManagerPowerPoint(this);
                 InitOfficeSettings();
                 InitExternalAddinObject(AddInInst, this);
